@@ -830,9 +830,8 @@ namespace ImmunizationRegistry
       //set cursor to hour glass
       System.Windows.Forms.Cursor.Current = Cursors.AppStarting;
       WebBrowser.Navigate(cmbAddress.Text,ref nothing,ref nothing,ref nothing,ref nothing);
-      // Navigate is asynchronous, so the new URL is pushed later in DocumentComplete. Here the
-      // index is only reset to the current top of the stack.
-      nCurrentAddress = AddressStack.Count - 1;
+      // Navigate is asynchronous, so the new URL is pushed later in DocumentComplete, after the
+      // entries above the current index are dropped.
       EnableNavigateButtons();
     }
 
@@ -1111,6 +1110,8 @@ namespace ImmunizationRegistry
     #region change icon
     public void SetIcon(ProcessIcon piIndex)
     {
+      Bitmap myBitmap = new Bitmap(imageListTemp.Images[(int)piIndex]);
+      sbpStatus.Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
     }
     #endregion
 

@@ -1091,7 +1091,8 @@ namespace ImmunizationRegistry {
       public void SetIcon(ProcessIcon piIndex) {
 			//{tag_orb_insert_start,75} Do not remove or modify this tag until Insertion is complete.
 			//{tag_orb_insert_end,75}
-			
+			Bitmap myBitmap = new Bitmap(imageList.Images[(int)piIndex]);
+			sbpStatus.Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
 			//{tag_orb_insert_start,76} Do not remove or modify this tag until Insertion is complete.
 			//{tag_orb_insert_end,76}
 		}
