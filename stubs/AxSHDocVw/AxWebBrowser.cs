@@ -142,7 +142,8 @@ namespace AxSHDocVw
       if (nHistory < aHistory.Count - 1) Load(aHistory[nHistory + 1], nHistory + 1);
     }
 
-    public override void Refresh()
+    // Hides Control.Refresh, which WinForms calls to repaint, as the ActiveX wrapper does.
+    public new void Refresh()
     {
       if (nHistory >= 0) Load(aHistory[nHistory], nHistory);
     }

@@ -23,6 +23,8 @@ namespace ImmunizationRegistry.Tests
     public Harness()
     {
       Directory.CreateDirectory(strFolder);
+      // Mono's file dialogs open at the desktop folder, and warn when it is missing.
+      Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", strFolder);
       timerAnswer.Interval = 50;
       timerAnswer.Tick += delegate { AnswerDialogs(); };
       timerAnswer.Start();
@@ -51,9 +53,9 @@ namespace ImmunizationRegistry.Tests
       return File(strName);
     }
 
-    public frmMain OpenMain()
+    public frmMain OpenMain(string strIni = null)
     {
-      frmMain fmMain = new frmMain(Ini);
+      frmMain fmMain = new frmMain(strIni ?? Ini);
       fmMain.Show();
       Application.DoEvents();
       return fmMain;
@@ -107,6 +109,19 @@ namespace ImmunizationRegistry.Tests
     public static T Open<T>() where T : Form
     {
       return Application.OpenForms.Cast<Form>().OfType<T>().FirstOrDefault();
+    }
+
+    // Runs bAct on the open form T at each tick until it returns true.
+    public void WhenOpen<T>(Func<T, bool> bAct) where T : Form
+    {
+      System.Windows.Forms.Timer timerWatch = new System.Windows.Forms.Timer();
+      timerWatch.Interval = 50;
+      timerWatch.Tick += delegate
+      {
+        T fmOpen = Open<T>();
+        if (fmOpen != null && fmOpen.Visible && bAct(fmOpen)) timerWatch.Stop();
+      };
+      timerWatch.Start();
     }
 
     // Message boxes get the next answer's button; file dialogs get the next answer as the file name.
