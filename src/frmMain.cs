@@ -802,6 +802,11 @@ namespace ImmunizationRegistry {
       /// <param name = liMessage></param>
       /// <param name = strMessage></param>
 		public void UpdateProgress(int liMessage, string strMessage) {
+			// The engine calls from its own thread, and the window is only updated on its own.
+			if (InvokeRequired) {
+				Invoke(myUpdateProgress, new object[] {liMessage, strMessage});
+				return;
+			}
 			//
 			// Standard Local Variables
 			// Default Local Variables
