@@ -31,6 +31,20 @@ namespace ImmunizationRegistry
     }
 
     //***************************************************
+    // Shortcut of the hidden File > Open item
+    //***************************************************
+    protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+    {
+      // Windows still takes the shortcut of a hidden menu item; Mono does not.
+      if (keyData == (Keys)menuItemOpen.Shortcut && !menuItemOpen.Visible)
+      {
+        WBOpen();
+        return true;
+      }
+      return base.ProcessCmdKey(ref msg, keyData);
+    }
+
+    //***************************************************
     // File and Edit menu items
     //***************************************************
     private void menuItem1SaveAs_Click(object sender, System.EventArgs e)

@@ -203,7 +203,8 @@ namespace AxSHDocVw
       strURL = strLocation;
       strSource = strPage;
       strTitle = mTitle.Success ? WebUtility.HtmlDecode(mTitle.Groups[1].Value).Trim() : "";
-      strType = !string.IsNullOrEmpty(strPageType) ? strPageType : (Regex.IsMatch(strPage, "<html", RegexOptions.IgnoreCase) ? "text/html" : "text/plain");
+      // A file has no content type of its own: its markup tells.
+      strType = !string.IsNullOrEmpty(strPageType) && !strLocation.StartsWith("file:") ? strPageType : (Regex.IsMatch(strPage, "<html", RegexOptions.IgnoreCase) ? "text/html" : "text/plain");
       textView.Text = PageText(strPage);
       pageDocument = new PageDocument(this);
 
