@@ -55,6 +55,7 @@ namespace ImmunizationRegistry.Tests
       Assert.Equal("Done", Harness.Get<StatusBarPanel>(fmBrowser, "sbpStatus").Text);
       Assert.Equal("No Security", Harness.Get<StatusBarPanel>(fmBrowser, "sbpSecure").ToolTipText);
       Assert.NotNull(Harness.Get<StatusBarPanel>(fmBrowser, "sbpSecure").Icon);
+      Assert.NotNull(Harness.Get<StatusBarPanel>(fmBrowser, "sbpStatus").Icon);
       Assert.True(Harness.Get<PictureBox>(fmBrowser, "pbLogo").Visible);
       Assert.False(Harness.Get<PictureBox>(fmBrowser, "pbDownloading").Visible);
       Assert.Equal("Welcome", View(fmBrowser).Text);
@@ -167,7 +168,8 @@ namespace ImmunizationRegistry.Tests
       FormBrowser fmBrowser = h.OpenBrowser(h.Page("a.html", "A", "Page A"));
 
       h.Answers.Enqueue(h.Page("local.html", "Local", "Local page"));
-      Load(fmBrowser, h.File("local.html"), () => Harness.Click(fmBrowser, "menuItemOpen_Click"));
+      Message msg = new Message();
+      Load(fmBrowser, h.File("local.html"), () => Harness.Call(fmBrowser, "ProcessCmdKey", msg, Keys.Control | Keys.O));
 
       Assert.Equal("Local page", View(fmBrowser).Text);
     }

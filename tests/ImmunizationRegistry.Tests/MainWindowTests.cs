@@ -44,6 +44,7 @@ namespace ImmunizationRegistry.Tests
       Assert.Equal("Last exported on " + new DateTime(2025, 3, 4).ToString("D") + " at 1:05:06 PM", Harness.Get<Label>(fmMain, "labelExportDate").Text);
       Assert.Equal(h.Export, Harness.Get<TextBox>(fmMain, "textExportFile").Text);
       Assert.True(Harness.Get<Button>(fmMain, "buttonUpload").Enabled);
+      Assert.NotNull(Harness.Get<StatusBarPanel>(fmMain, "sbpStatus").Icon);
     }
 
     [Fact]
@@ -79,8 +80,9 @@ namespace ImmunizationRegistry.Tests
       h.WhenOpen<FormBrowser>(fmBrowser =>
       {
         if (Harness.Get<AxSHDocVw.AxWebBrowser>(fmBrowser, "WebBrowser").LocationURL == "") return false;
-        strBrowser = fmBrowser.Text + "|" + fmBrowser.LockAddress;
-        fmBrowser.BeginInvoke(new MethodInvoker(fmBrowser.Close));
+        // The prompt and the browser belong to the window's thread, not the engine's.
+        strBrowser = fmBrowser.Text + "|" + fmBrowser.LockAddress + "|" + fmBrowser.InvokeRequired;
+        fmBrowser.Close();
         return true;
       });
 
@@ -94,7 +96,7 @@ namespace ImmunizationRegistry.Tests
       Assert.True(DateTime.Now - DateTime.Parse(Setting("ImmunizationInfo", "AfterTime")) < TimeSpan.FromMinutes(1));
       Assert.Equal(h.Export, Setting("Set1", "File"));
       Assert.StartsWith("2 records have been exported.", h.Shown.Single());
-      Assert.Equal("Upload - Test Registry|True", strBrowser);
+      Assert.Equal("Upload - Test Registry|True|False", strBrowser);
     }
 
     [Fact]
