@@ -88,7 +88,7 @@ namespace AxSHDocVw
     private List<string> aHistory = new List<string>();
     private int nHistory = -1;
     private int nLoad;
-    private int nPrintLine;
+    private int nPrintChar;
     private string strURL = "";
     private string strTitle = "";
     private string strSource = "";
@@ -294,25 +294,22 @@ namespace AxSHDocVw
 
     private void printDocument_BeginPrint(object sender, PrintEventArgs e)
     {
-      nPrintLine = 0;
+      nPrintChar = 0;
     }
 
+    // Prints the view's text within the margins, as much as fits on each page.
     private void printDocument_PrintPage(object sender, PrintPageEventArgs e)
     {
-      string[] aLines = textView.Lines;
-      float fTop = e.MarginBounds.Top;
+      string strRest = textView.Text.Substring(nPrintChar);
+      // The margins are in hundredths of an inch; the page is drawn in points.
+      RectangleF rcPage = new RectangleF(e.MarginBounds.Left * 0.72f, e.MarginBounds.Top * 0.72f, e.MarginBounds.Width * 0.72f, e.MarginBounds.Height * 0.72f);
+      int nChars, nLines;
 
-      e.Graphics.DrawString(LocationName, textView.Font, Brushes.Black, e.MarginBounds.Left, fTop);
-      fTop += 2 * textView.Font.GetHeight(e.Graphics);
-      while (nPrintLine < aLines.Length && fTop + textView.Font.GetHeight(e.Graphics) <= e.MarginBounds.Bottom)
-      {
-        RectangleF rcLine = new RectangleF(e.MarginBounds.Left, fTop, e.MarginBounds.Width, e.MarginBounds.Bottom - fTop);
-        SizeF szLine = e.Graphics.MeasureString(aLines[nPrintLine], textView.Font, e.MarginBounds.Width);
-        if (fTop + szLine.Height > e.MarginBounds.Bottom && fTop > e.MarginBounds.Top + 2 * textView.Font.GetHeight(e.Graphics)) break;
-        e.Graphics.DrawString(aLines[nPrintLine++], textView.Font, Brushes.Black, rcLine);
-        fTop += szLine.Height;
-      }
-      e.HasMorePages = nPrintLine < aLines.Length;
+      e.Graphics.PageUnit = GraphicsUnit.Point;
+      e.Graphics.MeasureString(strRest, textView.Font, rcPage.Size, StringFormat.GenericTypographic, out nChars, out nLines);
+      e.Graphics.DrawString(strRest, textView.Font, Brushes.Black, rcPage, StringFormat.GenericTypographic);
+      nPrintChar += nChars;
+      e.HasMorePages = nPrintChar < textView.TextLength;
     }
 
     //***************************************************

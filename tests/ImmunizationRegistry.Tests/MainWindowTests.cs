@@ -62,6 +62,7 @@ namespace ImmunizationRegistry.Tests
       Assert.Equal(new DateTime(1849, 12, 31), Harness.Get<DateTimePicker>(fmMain, "dtpDateAfter").Value);
       Assert.Equal("No immunizations have been previously exported.", Harness.Get<Label>(fmMain, "labelExportDate").Text);
       Assert.False(Harness.Get<Button>(fmMain, "buttonUpload").Enabled);
+      Assert.Equal("C:\\Interface\\Immunizations\\Immunization_Snd.ini", Harness.Get<string>(new frmMain(h.File("missing.ini")), "strConfigFileName"));
     }
 
     [Fact]
