@@ -29,6 +29,9 @@ namespace TALVEREL.Unmanaged.Prototypes
   {
     [DllImport("user32.dll")]
     public static extern int PostThreadMessage(int nThreadID, int nMsg, int wParam, int lParam);
+
+    [DllImport("user32.dll")]
+    public static extern bool DestroyIcon(IntPtr hIcon);
   }
 
   //***************************************************

@@ -844,17 +844,14 @@ namespace ImmunizationRegistry
       {
         openFileDialog.Filter =
           "HTML Files (*.htm)|*.htm|HTML Files (*.html)|*.html|TextFiles(*.txt)|*.txt|"
-          + "Gif Files (*.gif)|*.gif|JPEG Files (*.jpg)|*.jpeg|"
+          + "Gif Files (*.gif)|*.gif|JPEG Files (*.jpg)|*.jpg;*.jpeg|"
           + "PNG Files (*.png)|*.png|Art Files (*.art)|*.art|"
-          + "AU Fles (*.au)|*.au|AIFF Files (*.aif|*.aiff|"
+          + "AU Fles (*.au)|*.au|AIFF Files (*.aif)|*.aif;*.aiff|"
           + "XBM Files (*.xbm)|*.xbm|"
           +"All Files (*.*)|*.*";
         openFileDialog.Title = strName + " - Open File";
-        openFileDialog.ShowDialog();
-
-        // FileName stays empty when the dialog is cancelled before any file was chosen, so nothing
-        // is loaded.
-        if (openFileDialog.FileName != "")
+        // A cancelled dialog loads nothing, though FileName still holds the file chosen before.
+        if ((openFileDialog.ShowDialog() == DialogResult.OK) && (openFileDialog.FileName != ""))
         {
           cmbAddress.Text = openFileDialog.FileName;
           WBNavigate();
@@ -978,7 +975,7 @@ namespace ImmunizationRegistry
 
       if (menuItemFullScreen.Checked)
       {
-        WebBrowser.FullScreen = false;
+        WebBrowser.FullScreen = true;
 
         WebBrowser.StatusBar = false;
 
@@ -987,7 +984,7 @@ namespace ImmunizationRegistry
       }
       else
       {
-        WebBrowser.FullScreen = true;
+        WebBrowser.FullScreen = false;
         WebBrowser.StatusBar = true;
 
         this.WindowState = FormWindowState.Normal;
@@ -1044,8 +1041,9 @@ namespace ImmunizationRegistry
       // lock indicator never interrupts navigation.
       try
       {
-        Bitmap myBitmap;
+        Bitmap myBitmap = null;
         System.Drawing.Icon IconFromFile;
+        System.Drawing.Icon iconPrevious = statusBar.Panels[2].Icon;
         switch (e.secureLockIcon)
         {
           // The case values follow the SECURELOCK names in the comments. Each case shows an image
@@ -1055,7 +1053,8 @@ namespace ImmunizationRegistry
           case 0:
             //SECURELOCK_NOSECURITY 
             myBitmap = new Bitmap(imageListTemp.Images[8]);
-            // The icon wraps a handle made from a new bitmap on every security change.
+            // The icon wraps a handle made from a new bitmap on every security change, and the
+            // icon it replaces is released after the switch.
             IconFromFile = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].Icon = IconFromFile;
             statusBar.Panels[2].ToolTipText = "No Security";
@@ -1103,6 +1102,12 @@ namespace ImmunizationRegistry
             statusBar.Panels[2].ToolTipText = "128Bit Security";
             break;
         }
+        // The bitmap only makes the icon, and the icon replaced gives its handle back.
+        if (myBitmap != null)
+        {
+          myBitmap.Dispose();
+          if (iconPrevious != null) User32.DestroyIcon(iconPrevious.Handle);
+        }
       }
       catch{}
     }
@@ -1111,7 +1116,11 @@ namespace ImmunizationRegistry
     public void SetIcon(ProcessIcon piIndex)
     {
       Bitmap myBitmap = new Bitmap(imageListTemp.Images[(int)piIndex]);
+      System.Drawing.Icon iconPrevious = sbpStatus.Icon;
       sbpStatus.Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
+      // The bitmap only makes the icon, and the icon replaced gives its handle back.
+      myBitmap.Dispose();
+      if (iconPrevious != null) User32.DestroyIcon(iconPrevious.Handle);
     }
     #endregion
 

@@ -1097,7 +1097,12 @@ namespace ImmunizationRegistry {
 			//{tag_orb_insert_start,75} Do not remove or modify this tag until Insertion is complete.
 			//{tag_orb_insert_end,75}
 			Bitmap myBitmap = new Bitmap(imageList.Images[(int)piIndex]);
+			System.Drawing.Icon iconPrevious = sbpStatus.Icon;
 			sbpStatus.Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
+			// The bitmap only makes the icon, and the icon replaced gives its handle back.
+			myBitmap.Dispose();
+			if (iconPrevious != null)
+				User32.DestroyIcon(iconPrevious.Handle);
 			//{tag_orb_insert_start,76} Do not remove or modify this tag until Insertion is complete.
 			//{tag_orb_insert_end,76}
 		}

@@ -2,8 +2,10 @@
  * Stand-in for user32.dll: PostThreadMessage queues a message for a thread id, and
  * PeekThreadMessage, which the interface engine stand-in calls the way a Windows thread calls
  * PeekMessage, takes the oldest message queued for the calling thread. A thread id is
- * (int)pthread_self(), which is what Mono's AppDomain.GetCurrentThreadId() gives.
+ * (int)pthread_self(), which is what Mono's AppDomain.GetCurrentThreadId() gives. DestroyIcon
+ * releases an icon handle; on Mono, Bitmap.GetHicon's handle is a libgdiplus image.
  */
+#include <dlfcn.h>
 #include <pthread.h>
 #include <stdlib.h>
 
@@ -52,4 +54,15 @@ int PeekThreadMessage(void)
   }
   pthread_mutex_unlock(&mtxQueue);
   return nMsg;
+}
+
+/* Returns 1 when the icon's image was released. */
+int DestroyIcon(void *hIcon)
+{
+  static int (*pDisposeImage)(void *) = NULL;
+  void *hGdiPlus;
+
+  if (pDisposeImage == NULL && (hGdiPlus = dlopen("libgdiplus.so.0", RTLD_LAZY)) != NULL)
+    pDisposeImage = (int (*)(void *))dlsym(hGdiPlus, "GdipDisposeImage");
+  return pDisposeImage != NULL && pDisposeImage(hIcon) == 0;
 }

@@ -60,6 +60,10 @@ namespace ImmunizationRegistry.Tests
       Assert.False(Harness.Get<PictureBox>(fmBrowser, "pbDownloading").Visible);
       Assert.Equal("Welcome", View(fmBrowser).Text);
       Assert.Equal(h.File("home.html"), fmBrowser.UploadURL);
+
+      // Each new status or lock icon releases the one it replaces.
+      Assert.True(Harness.Leaked(() => Harness.Call(fmBrowser, "WebBrowser_SetSecureLockIcon", null, new AxSHDocVw.DWebBrowserEvents2_SetSecureLockIconEvent(0))) < 1 << 20);
+      Assert.True(Harness.Leaked(() => fmBrowser.SetIcon(FormBrowser.ProcessIcon.Ready)) < 1 << 20);
     }
 
     [Fact]

@@ -106,6 +106,22 @@ namespace ImmunizationRegistry.Tests
       }
     }
 
+    // Private memory gained over a third run of 5000 calls, after two runs have warmed up.
+    public static long Leaked(Action act)
+    {
+      long[] aMemory = new long[3];
+      for (int nRun = 0; nRun < 3; nRun++)
+      {
+        for (int i = 0; i < 5000; i++) act();
+        Application.DoEvents();
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        GC.Collect();
+        aMemory[nRun] = System.Diagnostics.Process.GetCurrentProcess().PrivateMemorySize64;
+      }
+      return aMemory[2] - aMemory[1];
+    }
+
     public static T Open<T>() where T : Form
     {
       return Application.OpenForms.Cast<Form>().OfType<T>().FirstOrDefault();

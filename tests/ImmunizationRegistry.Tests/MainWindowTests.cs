@@ -45,6 +45,7 @@ namespace ImmunizationRegistry.Tests
       Assert.Equal(h.Export, Harness.Get<TextBox>(fmMain, "textExportFile").Text);
       Assert.True(Harness.Get<Button>(fmMain, "buttonUpload").Enabled);
       Assert.NotNull(Harness.Get<StatusBarPanel>(fmMain, "sbpStatus").Icon);
+      Assert.True(Harness.Leaked(() => fmMain.SetIcon(frmMain.ProcessIcon.Ready)) < 1 << 20);
     }
 
     [Fact]
