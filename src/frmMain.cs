@@ -553,18 +553,26 @@ namespace ImmunizationRegistry {
 				bGreater = dtpDateAfter.Value.CompareTo(DateTime.Now) <= 0;
 				bLess = dtpDateAfter.Value.CompareTo(new DateTime(1849, 12, 31)) >= 0;
 				if (bLess && bGreater) {
+					strExportFile = textExportFile.Text;
+					strExportDate = string.Format("{0:yyyyMMdd}", DateTime.Now);
+					// The token %Y%m%d in the chosen name is replaced by today's date as eight
+					// digits yyyyMMdd, so each day writes a separate file.
+					strExportFile = strExportFile.Replace("%Y%m%d", strExportDate);
 					// Check File - if it exists, ask about replacing
-					if (File.Exists(textExportFile.Text)) {
+					if (File.Exists(strExportFile)) {
 						bContinue = false;
-						if (MessageBox.Show("File '"+textExportFile.Text+"' already exists.  File will be overwritten.\r\n"
+						if (MessageBox.Show("File '"+strExportFile+"' already exists.  File will be overwritten.\r\n"
 							+"Continue?", "File exists", MessageBoxButtons.OKCancel) == DialogResult.OK) {
 							// The file is checked again after deleting it, and the export goes
 							// ahead only if it is really gone.
-							File.Delete(textExportFile.Text);
-							if (!File.Exists(textExportFile.Text))
+							try {
+								File.Delete(strExportFile);
+							} catch {
+							}
+							if (!File.Exists(strExportFile))
 								bContinue = true;
 							else
-								MessageBox.Show("Unable to delete file '"+textExportFile.Text+"'.\r\n"
+								MessageBox.Show("Unable to delete file '"+strExportFile+"'.\r\n"
 									+"Please choose a different file name.");
 						}
 					}
@@ -572,11 +580,6 @@ namespace ImmunizationRegistry {
 						Cursor = Cursors.AppStarting;
 						bCancelled = false;
 						SetIcon(ProcessIcon.Connected);
-						strExportFile = textExportFile.Text;
-						strExportDate = string.Format("{0:yyyyMMdd}", DateTime.Now);
-						// The token %Y%m%d in the chosen name is replaced by today's date as eight
-						// digits yyyyMMdd, so each day writes a separate file.
-						strExportFile = strExportFile.Replace("%Y%m%d", strExportDate);
 						// The export runs on its own thread, so the UI stays responsive and Cancel
 						// can be handled.
 						threadExecution = new System.Threading.Thread(new System.Threading.ThreadStart(StartInterface));
@@ -781,19 +784,23 @@ namespace ImmunizationRegistry {
 			nSize = Marshal.SizeOf(tvInterface);
 
 			// Save File Name
-			Kernel32.WritePrivateProfileString("ImmunizationInfo", "MaxAge", txtMaxAge.Text, strConfigFileName);
-			// The filters are saved before the engine starts, so the engine reads them from the
-			// same ini file.
-			Kernel32.WritePrivateProfileString("ImmunizationInfo", "AfterDate", dtpDateAfter.Value.ToString("MM/dd/yyyy"), strConfigFileName);
-			// The time is stored in 24-hour form so it parses back on load whatever the UI
-			// culture's AM/PM setting.
-			Kernel32.WritePrivateProfileString("ImmunizationInfo", "AfterTime", DateTime.Parse(dtpTimeAfter.Text).ToString("HH:mm:ss"), strConfigFileName);
-			// The file name is written under the section named by Connection, the same two-step
-			// lookup the constructor reads from.
-			Kernel32.GetPrivateProfileString("Immunization Set", "Connection", "", sbComment, 256, strConfigFileName);
-			Kernel32.WritePrivateProfileString(sbComment.ToString(), "File", textExportFile.Text, strConfigFileName);
+			// The window's fields are read on the window's thread, not the engine's.
+			Invoke(new MethodInvoker(delegate {
+				Kernel32.WritePrivateProfileString("ImmunizationInfo", "MaxAge", txtMaxAge.Text, strConfigFileName);
+				// The filters are saved before the engine starts, so the engine reads them from the
+				// same ini file.
+				Kernel32.WritePrivateProfileString("ImmunizationInfo", "AfterDate", dtpDateAfter.Value.ToString("MM/dd/yyyy"), strConfigFileName);
+				// The time is stored in 24-hour form so it parses back on load whatever the UI
+				// culture's AM/PM setting.
+				Kernel32.WritePrivateProfileString("ImmunizationInfo", "AfterTime", DateTime.Parse(dtpTimeAfter.Text).ToString("HH:mm:ss"), strConfigFileName);
+				// The file name is written under the section named by Connection, the same two-step
+				// lookup the constructor reads from.
+				Kernel32.GetPrivateProfileString("Immunization Set", "Connection", "", sbComment, 256, strConfigFileName);
+				Kernel32.WritePrivateProfileString(sbComment.ToString(), "File", textExportFile.Text, strConfigFileName);
+			}));
 			// Run interface
 			InterfaceEngine.StartStandardInterface(ref tvInterface);
+			Marshal.FreeCoTaskMem(lpSet);
 		}
       /// <summary>
       /// Used to display information from the interface thread
@@ -1014,7 +1021,7 @@ namespace ImmunizationRegistry {
 					// If the last field has no separator after it, IndexOf returns -1 and
 					// Substring throws. The empty catch ends parsing there and keeps the fields
 					// already filled.
-					nLength = stReportInfo.szInfo.IndexOf(strTemp, nStart+1);
+					nLength = stReportInfo.szInfo.IndexOf(strTemp, nStart);
 					switch (nCounter) {
 						case 0:
 							stReportInfo.szTime = stReportInfo.szInfo.Substring(nStart, nLength-nStart);

@@ -149,6 +149,25 @@ namespace ImmunizationRegistry.Tests
       Assert.StartsWith("1|", File.ReadAllText(h.Export));
       Assert.StartsWith("File '" + h.Export + "' already exists.", h.Shown[0]);
       Assert.Equal(3, h.Shown.Count);
+
+      // A file that cannot be deleted (made immutable here) is reported, and nothing is exported.
+      Func<string, int> Chattr = strFlag =>
+      {
+        System.Diagnostics.Process procChattr = System.Diagnostics.Process.Start("chattr", strFlag + " " + h.Export);
+        procChattr.WaitForExit();
+        return procChattr.ExitCode;
+      };
+      Thread threadEarlier = Harness.Get<Thread>(fmMain, "threadExecution");
+      Assert.Equal(0, Chattr("+i"));
+      try
+      {
+        h.Answers.Enqueue("OK");
+        h.Answers.Enqueue("OK");
+        Export(fmMain);
+      }
+      finally { Chattr("-i"); }
+      Assert.Equal("Unable to delete file '" + h.Export + "'.\r\nPlease choose a different file name.", h.Shown[4]);
+      Assert.Same(threadEarlier, Harness.Get<Thread>(fmMain, "threadExecution"));
     }
 
     [Fact]
@@ -262,6 +281,11 @@ namespace ImmunizationRegistry.Tests
       fmMain.GetReportInfo(string.Join(chSeparator.ToString(), "10:00:00", "7", "Info", "Module", "Passed", "Export", "1001", "Record", ""), ref stReport);
       Assert.Equal(new[] { "10:00:00", "7", "Info", "Module", "Passed", "Export", "1001", "Record" },
         new[] { stReport.szTime, stReport.szSequence, stReport.szDegree, stReport.szModule, stReport.szStatus, stReport.szAction, stReport.szComment, stReport.szInfoType });
+
+      // An empty field keeps the fields after it in their places.
+      stReport = new StReportInfo();
+      fmMain.GetReportInfo(string.Join(chSeparator.ToString(), "10:00:00", "", "Info", "Module", "Passed", "Export", "1001", "Record", ""), ref stReport);
+      Assert.Equal(new[] { "10:00:00", "", "Info", "1001" }, new[] { stReport.szTime, stReport.szSequence, stReport.szDegree, stReport.szComment });
 
       stReport = new StReportInfo();
       fmMain.GetReportInfo("10:00:00" + chSeparator + "7" + chSeparator + "Info", ref stReport);
