@@ -141,10 +141,7 @@ namespace ImmunizationRegistry {
 			// 
 			this.txtMaxAge.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			this.txtMaxAge.Location = new System.Drawing.Point(160, 8);
-			System.Windows.Forms.NumericUpDown numericUpDown1 = this.txtMaxAge;
-			int[] numArray1 = new int[4];
-			numArray1[0] = 2700;
-			numericUpDown1.Maximum = new decimal(numArray1);
+			this.txtMaxAge.Maximum = new decimal(new int[] {2700, 0, 0, 0});
 			this.txtMaxAge.Name = "txtMaxAge";
 			this.txtMaxAge.Size = new System.Drawing.Size(48, 20);
 			this.txtMaxAge.TabIndex = 3;
@@ -163,11 +160,7 @@ namespace ImmunizationRegistry {
 			this.statusBar.Controls.Add(this.progressBar);
 			this.statusBar.Location = new System.Drawing.Point(0, 197);
 			this.statusBar.Name = "statusBar";
-			System.Windows.Forms.StatusBar.StatusBarPanelCollection statusBarPanelCollection1 = this.statusBar.Panels;
-			System.Windows.Forms.StatusBarPanel[] statusBarPanelArray1 = new System.Windows.Forms.StatusBarPanel[2];
-			statusBarPanelArray1[0] = this.sbpStatus;
-			statusBarPanelArray1[1] = this.sbpProgress;
-			statusBarPanelCollection1.AddRange(statusBarPanelArray1);
+			this.statusBar.Panels.AddRange(new System.Windows.Forms.StatusBarPanel[] {this.sbpStatus, this.sbpProgress});
 			this.statusBar.ShowPanels = true;
 			this.statusBar.Size = new System.Drawing.Size(488, 22);
 			this.statusBar.TabIndex = 5;
