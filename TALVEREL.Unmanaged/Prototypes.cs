@@ -6,11 +6,6 @@ using TALVEREL.Unmanaged.Structures;
 namespace TALVEREL.Unmanaged.Prototypes
 {
   //***************************************************
-  // Install dialog progress callback
-  //***************************************************
-  public delegate void MyFsOpenCallback();
-
-  //***************************************************
   // Profile (ini) functions
   //***************************************************
   public class Kernel32
@@ -56,9 +51,6 @@ namespace TALVEREL.Unmanaged.Prototypes
   {
     [DllImport("InstallDialog.dll", CharSet = CharSet.Ansi)]
     public static extern void PP_ShowProgressBar(string strTitle, int nRange, int nLeft, int nTop, int nWidth, int nHeight);
-
-    [DllImport("InstallDialog.dll")]
-    public static extern void PP_StepProgressBar();
 
     [DllImport("InstallDialog.dll")]
     public static extern void PP_HideProgressBar();

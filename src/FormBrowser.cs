@@ -695,8 +695,6 @@ namespace ImmunizationRegistry
 
     private void WebBrowser_BeforeNavigate2(object sender, AxSHDocVw.DWebBrowserEvents2_BeforeNavigate2Event e)
     {
-      object URL = e.uRL;
-
       // show the user that we are busy
       progressBar.Visible = true;
 
@@ -761,8 +759,6 @@ namespace ImmunizationRegistry
 
     private void WebBrowser_StatusTextChange(object sender,AxSHDocVw.DWebBrowserEvents2_StatusTextChangeEvent e)
     {
-      string message = e.text;
-
       // print the message in the status bar
       statusBar.Panels[0].Text = e.text;
     }
@@ -1042,7 +1038,6 @@ namespace ImmunizationRegistry
       try
       {
         Bitmap myBitmap = null;
-        System.Drawing.Icon IconFromFile;
         System.Drawing.Icon iconPrevious = statusBar.Panels[2].Icon;
         switch (e.secureLockIcon)
         {
@@ -1055,50 +1050,43 @@ namespace ImmunizationRegistry
             myBitmap = new Bitmap(imageListTemp.Images[8]);
             // The icon wraps a handle made from a new bitmap on every security change, and the
             // icon it replaces is released after the switch.
-            IconFromFile = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
-            statusBar.Panels[2].Icon = IconFromFile;
+            statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "No Security";
             break;
           case 1:
             //SECURELOCK_MIXED 
             myBitmap = new Bitmap(imageListTemp.Images[13]);
-            IconFromFile = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
-            statusBar.Panels[2].Icon = IconFromFile;
+            statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "Mixed Security";
             break;
           case 2:
             //SECURELOCK_UNKNOWN
             myBitmap = new Bitmap(imageListTemp.Images[14]);
-            IconFromFile = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
-            statusBar.Panels[2].Icon = IconFromFile;
+            statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "Unknown Security";
             break;
           case 3:
             //SECURELOCK_SECUREUNKNOWNBIT
             myBitmap = new Bitmap(imageListTemp.Images[9]);
-            IconFromFile = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
-            statusBar.Panels[2].Icon = IconFromFile;
+            statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "40Bit Security";
             break;
           case 4:
             //SECURELOCK_SET_SECUREBIT
             myBitmap = new Bitmap(imageListTemp.Images[9]);
-            IconFromFile = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
-            statusBar.Panels[2].Icon = IconFromFile;
+            statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "56Bit Security";
             break;
           case 5:
             //SECURELOCK_FORTEZZA
             myBitmap = new Bitmap(imageListTemp.Images[9]);
-            IconFromFile = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
-            statusBar.Panels[2].Icon = IconFromFile;
+            statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "Fortezza Security";
             break;
           case 6:
             //SECURELOCK_128BIT
             myBitmap = new Bitmap(imageListTemp.Images[9]);
-            IconFromFile = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
-            statusBar.Panels[2].Icon = IconFromFile;
+            statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "128Bit Security";
             break;
         }

@@ -358,7 +358,6 @@ namespace ImmunizationRegistry {
 			//
 			// Standard Local Variables
 			System.Text.StringBuilder	sbValue	 = new StringBuilder(256);
-			string	strValue = "";
 				
          //******************************
 			// Define Local Variables	
@@ -406,8 +405,7 @@ namespace ImmunizationRegistry {
 			// The file name is found in two steps. Connection names a section, and File is read
 			// from that section. The buffer's text is taken before the call reuses it.
 			Kernel32.GetPrivateProfileString(sbValue.ToString(), "File", "", sbValue, 256, strConfigFileName);
-			strValue = sbValue.ToString();
-			textExportFile.Text = strValue;
+			textExportFile.Text = sbValue.ToString();
 		}
       /// <summary>
       /// Initialize the Form
@@ -437,7 +435,6 @@ namespace ImmunizationRegistry {
 					
 			// Open Database 
 			SetIcon(ProcessIcon.Processing);
-			MyFsOpenCallback myFsOpenCallback = new MyFsOpenCallback(InstallDialog.PP_StepProgressBar);
 			InstallDialog.PP_ShowProgressBar("Opening Database", 158, 0, 0, 0, 0);
 			// The database is opened once per form and closed in frmMain_Closing.
 			InterfaceEngine.OpenDLLDatabase(ref lpPerror);
@@ -748,7 +745,6 @@ namespace ImmunizationRegistry {
 			StInterfaceInfo		tvInterface = new StInterfaceInfo();
 			StInterfaceSet		tvSet;
 			IntPtr lpSet;
-			int nSize;
 			//{tag_orb_insert_start,198} Do not remove or modify this tag until Insertion is complete.
 			//{tag_orb_insert_end,198}
 			//******************************
@@ -774,7 +770,6 @@ namespace ImmunizationRegistry {
 			lpSet = Marshal.AllocCoTaskMem(Marshal.SizeOf(tvSet));
 			Marshal.StructureToPtr(tvSet, lpSet, false);
 			tvInterface.pstSet = lpSet;
-			nSize = Marshal.SizeOf(tvInterface);
 
 			// Save File Name
 			// The window's fields are read on the window's thread, not the engine's.
@@ -814,7 +809,6 @@ namespace ImmunizationRegistry {
 			
 			//******************************
 			// Define Local Variables	
-			string	strTemp                  = "";
 			string	strEndDate;
 			string	strEndTime;
 			//{tag_orb_insert_start,194} Do not remove or modify this tag until Insertion is complete.
@@ -825,7 +819,6 @@ namespace ImmunizationRegistry {
 			try {
 				//{tag_orb_insert_start,195} Do not remove or modify this tag until Insertion is complete.
 				//{tag_orb_insert_end,195}
-				strTemp = Convert.ToString(liMessage, 10)+"  -  "+strMessage;
 				// A null message skips parsing, so tvReport keeps its default fields. MSG_TOTAL
 				// would then have no comment to convert, and the catch below would swallow that.
 				if (strMessage != null)
