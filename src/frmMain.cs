@@ -527,8 +527,8 @@ namespace ImmunizationRegistry {
 			// Define Local Variables	
 			//******************************
 			bool bContinue = true;
-			bool bGreater;
-			bool bLess;
+			bool bNotInFuture;
+			bool bNotTooEarly;
 			string strExportDate;
 			//{tag_orb_insert_start,198} Do not remove or modify this tag until Insertion is complete.
 			//{tag_orb_insert_end,198}
@@ -540,9 +540,9 @@ namespace ImmunizationRegistry {
 						
 			if (!bRunning) {
 				// Check Date;
-				bGreater = dtpDateAfter.Value.CompareTo(DateTime.Now) <= 0;
-				bLess = dtpDateAfter.Value.CompareTo(new DateTime(1849, 12, 31)) >= 0;
-				if (bLess && bGreater) {
+				bNotInFuture = dtpDateAfter.Value.CompareTo(DateTime.Now) <= 0;
+				bNotTooEarly = dtpDateAfter.Value.CompareTo(new DateTime(1849, 12, 31)) >= 0;
+				if (bNotTooEarly && bNotInFuture) {
 					strExportFile = textExportFile.Text;
 					strExportDate = string.Format("{0:yyyyMMdd}", DateTime.Now);
 					// The token %Y%m%d in the chosen name is replaced by today's date as eight
@@ -576,7 +576,7 @@ namespace ImmunizationRegistry {
 						threadExecution.Start();
 					}
 				} else {
-					if (!bLess)
+					if (!bNotTooEarly)
 						MessageBox.Show("Immunization After Date must be no earlier than 12/31/1849");
 				}
 			} else
@@ -741,7 +741,7 @@ namespace ImmunizationRegistry {
 			
 			//******************************
 			// Define Local Variables	
-			System.Text.StringBuilder	sbComment = new StringBuilder(256);
+			System.Text.StringBuilder	sbConnection = new StringBuilder(256);
 			StInterfaceInfo		tvInterface = new StInterfaceInfo();
 			StInterfaceSet		tvSet;
 			IntPtr lpSet;
@@ -783,8 +783,8 @@ namespace ImmunizationRegistry {
 				Kernel32.WritePrivateProfileString("ImmunizationInfo", "AfterTime", DateTime.Parse(dtpTimeAfter.Text).ToString("HH:mm:ss"), strConfigFileName);
 				// The file name is written under the section named by Connection, the same two-step
 				// lookup the constructor reads from.
-				Kernel32.GetPrivateProfileString("Immunization Set", "Connection", "", sbComment, 256, strConfigFileName);
-				Kernel32.WritePrivateProfileString(sbComment.ToString(), "File", textExportFile.Text, strConfigFileName);
+				Kernel32.GetPrivateProfileString("Immunization Set", "Connection", "", sbConnection, 256, strConfigFileName);
+				Kernel32.WritePrivateProfileString(sbConnection.ToString(), "File", textExportFile.Text, strConfigFileName);
 			}));
 			// Run interface
 			InterfaceEngine.StartStandardInterface(ref tvInterface);
@@ -980,21 +980,21 @@ namespace ImmunizationRegistry {
 			//
 			// Standard Local Variables
 			// Default Local Variables
-			string	strTemp;
+			string	strSeparator;
 			
 			//******************************
 			// Define Local Variables	
 			int			nCounter  = 0;
 			int			nStart    = 0;
-			int			nLength   = 0;
+			int			nEnd      = 0;
 			// The separator is the control character with code 29, so it cannot clash with normal
 			// text in the fields.
-			char	chTemp = Convert.ToChar(29);
+			char	chSeparator = Convert.ToChar(29);
 			//{tag_orb_insert_start,195} Do not remove or modify this tag until Insertion is complete.
 			//{tag_orb_insert_end,195}
 			//******************************
 			// Set Default Variables
-			strTemp = Convert.ToString(chTemp);
+			strSeparator = Convert.ToString(chSeparator);
 			// The whole raw string is kept in szInfo even when no field can be split out.
 			stReportInfo.szInfo = strReportInfo;
 			//{tag_orb_insert_start,196} Do not remove or modify this tag until Insertion is complete.
@@ -1003,35 +1003,35 @@ namespace ImmunizationRegistry {
 				// The report string is a run of fields split by character code 29, read in order
 				// as time, sequence, degree, module, status, action, comment and info type. At
 				// most nine fields are taken, and the ninth is skipped.
-				while ((stReportInfo.szInfo.IndexOf(strTemp) > 0)&&(nCounter < 9)) {
+				while ((stReportInfo.szInfo.IndexOf(strSeparator) > 0)&&(nCounter < 9)) {
 					// If the last field has no separator after it, IndexOf returns -1 and
 					// Substring throws. The empty catch ends parsing there and keeps the fields
 					// already filled.
-					nLength = stReportInfo.szInfo.IndexOf(strTemp, nStart);
+					nEnd = stReportInfo.szInfo.IndexOf(strSeparator, nStart);
 					switch (nCounter) {
 						case 0:
-							stReportInfo.szTime = stReportInfo.szInfo.Substring(nStart, nLength-nStart);
+							stReportInfo.szTime = stReportInfo.szInfo.Substring(nStart, nEnd-nStart);
 							break;
 						case 1:
-							stReportInfo.szSequence = stReportInfo.szInfo.Substring(nStart, nLength-nStart);
+							stReportInfo.szSequence = stReportInfo.szInfo.Substring(nStart, nEnd-nStart);
 							break;
 						case 2:
-							stReportInfo.szDegree = stReportInfo.szInfo.Substring(nStart, nLength-nStart);
+							stReportInfo.szDegree = stReportInfo.szInfo.Substring(nStart, nEnd-nStart);
 							break;
 						case 3:
-							stReportInfo.szModule = stReportInfo.szInfo.Substring(nStart, nLength-nStart);
+							stReportInfo.szModule = stReportInfo.szInfo.Substring(nStart, nEnd-nStart);
 							break;
 						case 4:
-							stReportInfo.szStatus = stReportInfo.szInfo.Substring(nStart, nLength-nStart);
+							stReportInfo.szStatus = stReportInfo.szInfo.Substring(nStart, nEnd-nStart);
 							break;
 						case 5:
-							stReportInfo.szAction = stReportInfo.szInfo.Substring(nStart, nLength-nStart);
+							stReportInfo.szAction = stReportInfo.szInfo.Substring(nStart, nEnd-nStart);
 							break;
 						case 6:
-							stReportInfo.szComment = stReportInfo.szInfo.Substring(nStart, nLength-nStart);
+							stReportInfo.szComment = stReportInfo.szInfo.Substring(nStart, nEnd-nStart);
 							break;
 						case 7:
-							stReportInfo.szInfoType = stReportInfo.szInfo.Substring(nStart, nLength-nStart);
+							stReportInfo.szInfoType = stReportInfo.szInfo.Substring(nStart, nEnd-nStart);
 							break;
 						case 8:
 							break;
@@ -1041,7 +1041,7 @@ namespace ImmunizationRegistry {
 							break;
 					}
 					// The next field starts one character past the separator just found.
-					nStart = nLength+1;
+					nStart = nEnd+1;
 					nCounter++;
 				}
 			} catch {
