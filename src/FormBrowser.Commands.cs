@@ -47,7 +47,7 @@ namespace ImmunizationRegistry
     //***************************************************
     // File and Edit menu items
     //***************************************************
-    private void menuItem1SaveAs_Click(object sender, System.EventArgs e)
+    private void menuItemSaveAs_Click(object sender, System.EventArgs e)
     {
       WBExec(SHDocVw.OLECMDID.OLECMDID_SAVEAS, SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT);
     }

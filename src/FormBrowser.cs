@@ -31,10 +31,10 @@ namespace ImmunizationRegistry
     private System.Windows.Forms.ToolBarButton tbbSeparator2;
     private System.ComponentModel.IContainer components;
     private System.Windows.Forms.MainMenu mainMenu;
-    private System.Windows.Forms.MenuItem menuItem5;
+    private System.Windows.Forms.MenuItem menuItemSeparator2;
     private Guid cmdGuid = new Guid("ED016940-BD5B-11CF-BA4E-00C04FD70816");
     private System.Windows.Forms.OpenFileDialog openFileDialog;
-    private System.Windows.Forms.MenuItem menuItem8;
+    private System.Windows.Forms.MenuItem menuItemSeparator1;
     private System.Windows.Forms.MenuItem menuItemFind;
     private System.Windows.Forms.MenuItem menuItemFile;
     private System.Windows.Forms.MenuItem menuItemPageSetup;
@@ -44,13 +44,13 @@ namespace ImmunizationRegistry
     private System.Windows.Forms.MenuItem menuItemOpen;
     private System.Windows.Forms.MenuItem menuItemEdit;
     private System.Windows.Forms.MenuItem menuItemProperties;
-    private System.Windows.Forms.MenuItem menuItem1SaveAs;
+    private System.Windows.Forms.MenuItem menuItemSaveAs;
     private System.Windows.Forms.MenuItem menuItemCut;
     private System.Windows.Forms.MenuItem menuItemCopy;
     private System.Windows.Forms.MenuItem menuItemPaste;
     private System.Windows.Forms.MenuItem menuItemSelectAll;
-    private System.Windows.Forms.MenuItem menuItem16;
-    private System.Windows.Forms.MenuItem menuItem17;
+    private System.Windows.Forms.MenuItem menuItemSeparator3;
+    private System.Windows.Forms.MenuItem menuItemSeparator4;
     private System.Windows.Forms.MenuItem menuItemView;
     private System.Windows.Forms.MenuItem menuItemGoTo;
     private System.Windows.Forms.MenuItem menuItemBack;
@@ -58,14 +58,14 @@ namespace ImmunizationRegistry
     private System.Windows.Forms.MenuItem menuItemHome;
     private System.Windows.Forms.MenuItem menuItemStop;
     private System.Windows.Forms.MenuItem menuItemRefresh;
-    private System.Windows.Forms.MenuItem menuItem10;
+    private System.Windows.Forms.MenuItem menuItemSeparator5;
     private System.Windows.Forms.MenuItem menuItemFullScreen;
     private System.Windows.Forms.StatusBar statusBar;
     private System.Windows.Forms.ProgressBar progressBar;
     private System.Windows.Forms.StatusBarPanel sbpStatus;
     private System.Windows.Forms.StatusBarPanel sbpProgress;
     private System.Windows.Forms.StatusBarPanel sbpSecure;
-    private System.Windows.Forms.ImageList imageListTemp;
+    private System.Windows.Forms.ImageList imageListStatus;
     private System.Windows.Forms.ImageList imageList;
     private System.Windows.Forms.PictureBox pbDownloading;
     private System.Windows.Forms.PictureBox pbLogo;
@@ -137,26 +137,26 @@ namespace ImmunizationRegistry
       this.tbbPrint = new System.Windows.Forms.ToolBarButton();
       this.tbbSeparator2 = new System.Windows.Forms.ToolBarButton();
       this.imageList = new System.Windows.Forms.ImageList(this.components);
-      this.imageListTemp = new System.Windows.Forms.ImageList(this.components);
+      this.imageListStatus = new System.Windows.Forms.ImageList(this.components);
       this.cmbAddress = new System.Windows.Forms.ComboBox();
       this.mainMenu = new System.Windows.Forms.MainMenu();
       this.menuItemFile = new System.Windows.Forms.MenuItem();
       this.menuItemOpen = new System.Windows.Forms.MenuItem();
-      this.menuItem1SaveAs = new System.Windows.Forms.MenuItem();
-      this.menuItem8 = new System.Windows.Forms.MenuItem();
+      this.menuItemSaveAs = new System.Windows.Forms.MenuItem();
+      this.menuItemSeparator1 = new System.Windows.Forms.MenuItem();
       this.menuItemPageSetup = new System.Windows.Forms.MenuItem();
       this.menuItemPrint = new System.Windows.Forms.MenuItem();
       this.menuItemPrintPreview = new System.Windows.Forms.MenuItem();
-      this.menuItem5 = new System.Windows.Forms.MenuItem();
+      this.menuItemSeparator2 = new System.Windows.Forms.MenuItem();
       this.menuItemProperties = new System.Windows.Forms.MenuItem();
       this.menuItemClose = new System.Windows.Forms.MenuItem();
       this.menuItemEdit = new System.Windows.Forms.MenuItem();
       this.menuItemCut = new System.Windows.Forms.MenuItem();
       this.menuItemCopy = new System.Windows.Forms.MenuItem();
       this.menuItemPaste = new System.Windows.Forms.MenuItem();
-      this.menuItem16 = new System.Windows.Forms.MenuItem();
+      this.menuItemSeparator3 = new System.Windows.Forms.MenuItem();
       this.menuItemSelectAll = new System.Windows.Forms.MenuItem();
-      this.menuItem17 = new System.Windows.Forms.MenuItem();
+      this.menuItemSeparator4 = new System.Windows.Forms.MenuItem();
       this.menuItemFind = new System.Windows.Forms.MenuItem();
       this.menuItemView = new System.Windows.Forms.MenuItem();
       this.menuItemGoTo = new System.Windows.Forms.MenuItem();
@@ -165,7 +165,7 @@ namespace ImmunizationRegistry
       this.menuItemHome = new System.Windows.Forms.MenuItem();
       this.menuItemStop = new System.Windows.Forms.MenuItem();
       this.menuItemRefresh = new System.Windows.Forms.MenuItem();
-      this.menuItem10 = new System.Windows.Forms.MenuItem();
+      this.menuItemSeparator5 = new System.Windows.Forms.MenuItem();
       this.menuItemFullScreen = new System.Windows.Forms.MenuItem();
       this.openFileDialog = new System.Windows.Forms.OpenFileDialog();
       this.statusBar = new System.Windows.Forms.StatusBar();
@@ -309,12 +309,12 @@ namespace ImmunizationRegistry
       this.imageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList.ImageStream")));
       this.imageList.TransparentColor = System.Drawing.Color.Transparent;
       // 
-      // imageListTemp
+      // imageListStatus
       // 
-      this.imageListTemp.ColorDepth = System.Windows.Forms.ColorDepth.Depth32Bit;
-      this.imageListTemp.ImageSize = new System.Drawing.Size(16, 16);
-      this.imageListTemp.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListTemp.ImageStream")));
-      this.imageListTemp.TransparentColor = System.Drawing.Color.Transparent;
+      this.imageListStatus.ColorDepth = System.Windows.Forms.ColorDepth.Depth32Bit;
+      this.imageListStatus.ImageSize = new System.Drawing.Size(16, 16);
+      this.imageListStatus.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListStatus.ImageStream")));
+      this.imageListStatus.TransparentColor = System.Drawing.Color.Transparent;
       // 
       // cmbAddress
       // 
@@ -342,12 +342,12 @@ namespace ImmunizationRegistry
       this.menuItemFile.Index = 0;
       this.menuItemFile.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
                                                                                   this.menuItemOpen,
-                                                                                  this.menuItem1SaveAs,
-                                                                                  this.menuItem8,
+                                                                                  this.menuItemSaveAs,
+                                                                                  this.menuItemSeparator1,
                                                                                   this.menuItemPageSetup,
                                                                                   this.menuItemPrint,
                                                                                   this.menuItemPrintPreview,
-                                                                                  this.menuItem5,
+                                                                                  this.menuItemSeparator2,
                                                                                   this.menuItemProperties,
                                                                                   this.menuItemClose});
       this.menuItemFile.Text = "&File";
@@ -360,16 +360,16 @@ namespace ImmunizationRegistry
       this.menuItemOpen.Visible = false;
       this.menuItemOpen.Click += new System.EventHandler(this.menuItemOpen_Click);
       // 
-      // menuItem1SaveAs
+      // menuItemSaveAs
       // 
-      this.menuItem1SaveAs.Index = 1;
-      this.menuItem1SaveAs.Text = "Save &As";
-      this.menuItem1SaveAs.Click += new System.EventHandler(this.menuItem1SaveAs_Click);
+      this.menuItemSaveAs.Index = 1;
+      this.menuItemSaveAs.Text = "Save &As";
+      this.menuItemSaveAs.Click += new System.EventHandler(this.menuItemSaveAs_Click);
       // 
-      // menuItem8
+      // menuItemSeparator1
       // 
-      this.menuItem8.Index = 2;
-      this.menuItem8.Text = "-";
+      this.menuItemSeparator1.Index = 2;
+      this.menuItemSeparator1.Text = "-";
       // 
       // menuItemPageSetup
       // 
@@ -390,10 +390,10 @@ namespace ImmunizationRegistry
       this.menuItemPrintPreview.Text = "Print Pre&view";
       this.menuItemPrintPreview.Click += new System.EventHandler(this.menuItemPrintPreview_Click);
       // 
-      // menuItem5
+      // menuItemSeparator2
       // 
-      this.menuItem5.Index = 6;
-      this.menuItem5.Text = "-";
+      this.menuItemSeparator2.Index = 6;
+      this.menuItemSeparator2.Text = "-";
       // 
       // menuItemProperties
       // 
@@ -414,9 +414,9 @@ namespace ImmunizationRegistry
                                                                                   this.menuItemCut,
                                                                                   this.menuItemCopy,
                                                                                   this.menuItemPaste,
-                                                                                  this.menuItem16,
+                                                                                  this.menuItemSeparator3,
                                                                                   this.menuItemSelectAll,
-                                                                                  this.menuItem17,
+                                                                                  this.menuItemSeparator4,
                                                                                   this.menuItemFind});
       this.menuItemEdit.Text = "&Edit";
       // 
@@ -441,10 +441,10 @@ namespace ImmunizationRegistry
       this.menuItemPaste.Text = "&Paste";
       this.menuItemPaste.Click += new System.EventHandler(this.menuItemPaste_Click);
       // 
-      // menuItem16
+      // menuItemSeparator3
       // 
-      this.menuItem16.Index = 3;
-      this.menuItem16.Text = "-";
+      this.menuItemSeparator3.Index = 3;
+      this.menuItemSeparator3.Text = "-";
       // 
       // menuItemSelectAll
       // 
@@ -453,10 +453,10 @@ namespace ImmunizationRegistry
       this.menuItemSelectAll.Text = "Select &All";
       this.menuItemSelectAll.Click += new System.EventHandler(this.menuItemSelectAll_Click);
       // 
-      // menuItem17
+      // menuItemSeparator4
       // 
-      this.menuItem17.Index = 5;
-      this.menuItem17.Text = "-";
+      this.menuItemSeparator4.Index = 5;
+      this.menuItemSeparator4.Text = "-";
       // 
       // menuItemFind
       // 
@@ -472,7 +472,7 @@ namespace ImmunizationRegistry
                                                                                   this.menuItemGoTo,
                                                                                   this.menuItemStop,
                                                                                   this.menuItemRefresh,
-                                                                                  this.menuItem10,
+                                                                                  this.menuItemSeparator5,
                                                                                   this.menuItemFullScreen});
       this.menuItemView.Text = "&View";
       // 
@@ -517,10 +517,10 @@ namespace ImmunizationRegistry
       this.menuItemRefresh.Text = "&Refresh";
       this.menuItemRefresh.Click += new System.EventHandler(this.menuItemRefresh_Click);
       // 
-      // menuItem10
+      // menuItemSeparator5
       // 
-      this.menuItem10.Index = 3;
-      this.menuItem10.Text = "-";
+      this.menuItemSeparator5.Index = 3;
+      this.menuItemSeparator5.Text = "-";
       // 
       // menuItemFullScreen
       // 
@@ -1033,7 +1033,7 @@ namespace ImmunizationRegistry
 
     private void WebBrowser_SetSecureLockIcon(object sender, AxSHDocVw.DWebBrowserEvents2_SetSecureLockIconEvent e)
     {
-      // Any failure, such as an image index past the end of imageListTemp, is swallowed so the
+      // Any failure, such as an image index past the end of imageListStatus, is swallowed so the
       // lock indicator never interrupts navigation.
       try
       {
@@ -1042,12 +1042,12 @@ namespace ImmunizationRegistry
         switch (e.secureLockIcon)
         {
           // The case values follow the SECURELOCK names in the comments. Each case shows an image
-          // from imageListTemp in the third status panel. The encrypted states (3 to 6) share
+          // from imageListStatus in the third status panel. The encrypted states (3 to 6) share
           // image 9 and differ only in tooltip text. A value outside 0 to 6 leaves the previous
           // icon and tooltip in place.
           case 0:
             //SECURELOCK_NOSECURITY 
-            myBitmap = new Bitmap(imageListTemp.Images[8]);
+            myBitmap = new Bitmap(imageListStatus.Images[8]);
             // The icon wraps a handle made from a new bitmap on every security change, and the
             // icon it replaces is released after the switch.
             statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
@@ -1055,37 +1055,37 @@ namespace ImmunizationRegistry
             break;
           case 1:
             //SECURELOCK_MIXED 
-            myBitmap = new Bitmap(imageListTemp.Images[13]);
+            myBitmap = new Bitmap(imageListStatus.Images[13]);
             statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "Mixed Security";
             break;
           case 2:
             //SECURELOCK_UNKNOWN
-            myBitmap = new Bitmap(imageListTemp.Images[14]);
+            myBitmap = new Bitmap(imageListStatus.Images[14]);
             statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "Unknown Security";
             break;
           case 3:
             //SECURELOCK_SECUREUNKNOWNBIT
-            myBitmap = new Bitmap(imageListTemp.Images[9]);
+            myBitmap = new Bitmap(imageListStatus.Images[9]);
             statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "40Bit Security";
             break;
           case 4:
             //SECURELOCK_SET_SECUREBIT
-            myBitmap = new Bitmap(imageListTemp.Images[9]);
+            myBitmap = new Bitmap(imageListStatus.Images[9]);
             statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "56Bit Security";
             break;
           case 5:
             //SECURELOCK_FORTEZZA
-            myBitmap = new Bitmap(imageListTemp.Images[9]);
+            myBitmap = new Bitmap(imageListStatus.Images[9]);
             statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "Fortezza Security";
             break;
           case 6:
             //SECURELOCK_128BIT
-            myBitmap = new Bitmap(imageListTemp.Images[9]);
+            myBitmap = new Bitmap(imageListStatus.Images[9]);
             statusBar.Panels[2].Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
             statusBar.Panels[2].ToolTipText = "128Bit Security";
             break;
@@ -1103,7 +1103,7 @@ namespace ImmunizationRegistry
     #region change icon
     public void SetIcon(ProcessIcon piIndex)
     {
-      Bitmap myBitmap = new Bitmap(imageListTemp.Images[(int)piIndex]);
+      Bitmap myBitmap = new Bitmap(imageListStatus.Images[(int)piIndex]);
       System.Drawing.Icon iconPrevious = sbpStatus.Icon;
       sbpStatus.Icon = System.Drawing.Icon.FromHandle(myBitmap.GetHicon());
       // The bitmap only makes the icon, and the icon replaced gives its handle back.

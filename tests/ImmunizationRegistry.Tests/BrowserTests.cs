@@ -158,7 +158,7 @@ namespace ImmunizationRegistry.Tests
       Assert.Equal(View(fmBrowser).Text, View(fmBrowser).SelectedText);
 
       h.Answers.Enqueue(h.File("saved.html"));
-      Harness.Click(fmBrowser, "menuItem1SaveAs_Click");
+      Harness.Click(fmBrowser, "menuItemSaveAs_Click");
       Assert.Equal(File.ReadAllText(strPage), File.ReadAllText(h.File("saved.html")));
 
       h.Answers.Enqueue("OK");
