@@ -18,7 +18,7 @@ namespace ImmunizationRegistry
       }
       catch (Exception e)
       {
-        MessageBox.Show(e.Message.ToString());
+        MessageBox.Show(e.Message);
       }
     }
 

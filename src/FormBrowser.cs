@@ -812,7 +812,7 @@ namespace ImmunizationRegistry
       }
       catch (Exception e)
       {
-        MessageBox.Show(e.Message.ToString());
+        MessageBox.Show(e.Message);
       }
     }
 
@@ -855,7 +855,7 @@ namespace ImmunizationRegistry
       }
       catch (Exception e)
       {
-        MessageBox.Show(e.Message.ToString());
+        MessageBox.Show(e.Message);
       }
     }
 
