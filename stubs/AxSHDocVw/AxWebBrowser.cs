@@ -250,11 +250,13 @@ namespace AxSHDocVw
               if (dlgPrint.ShowDialog(this) != DialogResult.OK) break;
             }
           }
+          printDocument.PrintController = new StandardPrintController();
           printDocument.Print();
           break;
         case SHDocVw.OLECMDID.OLECMDID_PRINTPREVIEW:
           using (PrintPreviewDialog dlgPreview = new PrintPreviewDialog())
           {
+            printDocument.PrintController = new StandardPrintController();
             dlgPreview.Document = printDocument;
             dlgPreview.ShowDialog(this);
           }
